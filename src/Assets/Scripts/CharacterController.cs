@@ -1,3 +1,4 @@
+using DG.Tweening;
 using Spine;
 using Spine.Unity;
 using System.Collections;

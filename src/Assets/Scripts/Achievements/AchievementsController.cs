@@ -102,7 +102,7 @@ public class AchievementsController : MonoBehaviour {
         return achs;
     }
 
-    public void processAchievement(int value, AchievementType[] type) {
+    public void processAchievement(int value, params AchievementType[] type) {
         foreach (var t in type) {
             processAchievement(value, t);
         }
