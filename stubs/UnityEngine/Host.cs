@@ -117,7 +117,6 @@ namespace UnityEngine {
             Time.Advance();
             Input.BeginFrame();
             if (sceneLoad != null) StepSceneLoad();
-            if (Physics2D.autoSimulation) Physics2D.Simulate(Time.deltaTime);
             Component[] all = components.ToArray();
             foreach (Component c in all) {
                 MonoBehaviour mb = c as MonoBehaviour;
@@ -126,6 +125,7 @@ namespace UnityEngine {
                     Send(mb, "Start");
                 }
             }
+            if (Physics2D.autoSimulation) Physics2D.Simulate(Time.deltaTime);
             foreach (Component c in all) {
                 MonoBehaviour mb = c as MonoBehaviour;
                 if (mb != null && !mb.destroyed && mb.started && mb.isActiveAndEnabled) Send(mb, "Update");
