@@ -148,13 +148,9 @@ public static class Scenes {
     }
 
     static ShopController BuildShop(MainController main) {
-        GameObject shopObject = new GameObject("Shop");
-        shopObject.SetActive(false);
-        ShopController shop = shopObject.AddComponent<ShopController>();
-        GameObject items = Ui("ShopCanvas", canvas);
-        items.SetActive(false);
+        GameObject items;
+        ShopController shop = MenuScreen<ShopController>("Shop", main, out items);
         shop.shopCanvasItems = items;
-        Btn("Back", items.transform, main.OnBackToMenuClicked);
         shop.totalCoins = Label("totalCoins", items.transform);
         shop.maxDistance = Label("maxDistance", items.transform);
         shop.immortalityBtn = Btn("BuyImmortality", items.transform, shop.OnImmortalityClicked).gameObject;
@@ -170,15 +166,11 @@ public static class Scenes {
     }
 
     static AchievementsControllerView BuildAchievements(MainController main) {
-        GameObject viewObject = new GameObject("Achievements");
-        viewObject.SetActive(false);
-        AchievementsControllerView view = viewObject.AddComponent<AchievementsControllerView>();
+        GameObject items;
+        AchievementsControllerView view = MenuScreen<AchievementsControllerView>("Achievements", main, out items);
         view.achievementTextKeys = new string[30];
         for (int i = 0; i < 30; i++) view.achievementTextKeys[i] = "ACHIEVEMENT_" + (i + 1);
-        GameObject items = Ui("AchievementsCanvas", canvas);
-        items.SetActive(false);
         view.achievCanvasItems = items;
-        Btn("Back", items.transform, main.OnBackToMenuClicked);
         view.totalCoins = Label("totalCoins", items.transform);
         view.maxDistance = Label("maxDistance", items.transform);
         view.achievScrollRect = Ui("Scroll", items.transform).AddComponent<ScrollRect>();
@@ -205,13 +197,9 @@ public static class Scenes {
     }
 
     static InfoController BuildInfo(MainController main) {
-        GameObject infoObject = new GameObject("Info");
-        infoObject.SetActive(false);
-        InfoController info = infoObject.AddComponent<InfoController>();
-        GameObject items = Ui("InfoCanvas", canvas);
-        items.SetActive(false);
+        GameObject items;
+        InfoController info = MenuScreen<InfoController>("Info", main, out items);
         info.infoCanvasItems = items;
-        Btn("Back", items.transform, main.OnBackToMenuClicked);
         info.totalCoins = Label("totalCoins", items.transform);
         info.maxDistance = Label("maxDistance", items.transform);
         return info;
@@ -482,6 +470,17 @@ public static class Scenes {
     }
 
     // ---- small builders ----
+
+    // A screen of the menu: its controller on an inactive object, its canvas items (inactive) with a Back button.
+    static T MenuScreen<T>(string name, MainController main, out GameObject items) where T : Component {
+        GameObject go = new GameObject(name);
+        go.SetActive(false);
+        T controller = go.AddComponent<T>();
+        items = Ui(name + "Canvas", canvas);
+        items.SetActive(false);
+        Btn("Back", items.transform, main.OnBackToMenuClicked);
+        return controller;
+    }
 
     static GameObject Child(string name, Transform parent) {
         GameObject go = new GameObject(name);

@@ -5,25 +5,21 @@ using UnityEngine;
 
 namespace DG.Tweening {
 
-    public class DOTweenAnimation : MonoBehaviour {
+    // What both components share: the start position remembered on the first play, and the rewind to it.
+    public abstract class DOTweenComponent : MonoBehaviour {
         public float duration = 1;
-        public AnimationCurve easeCurve;
-        public Vector3 endValueV3;
         [NonSerialized] public Tween tween;
 
         bool hasStart;
-        Vector3 startPosition;
+        protected Vector3 startPosition;
 
-        public void DOPlay() {
-            if (tween != null && tween.IsPlaying()) return;
+        protected bool CanPlay() {
+            if (tween != null && tween.IsPlaying()) return false;
             if (!hasStart) {
                 startPosition = transform.localPosition;
                 hasStart = true;
             }
-            ValueTweener<Vector3> t = ShortcutExtensions.LocalMove(transform, endValueV3, duration);
-            t.SetStart(startPosition);
-            t.curve = easeCurve;
-            tween = DOTweenDriver.Add(t);
+            return true;
         }
 
         public void DORewind() {
@@ -33,20 +29,24 @@ namespace DG.Tweening {
         }
     }
 
-    public class DOTweenPath : MonoBehaviour {
-        public Vector3[] wayPoints;
-        public float duration = 1;
-        [NonSerialized] public Tween tween;
-
-        bool hasStart;
-        Vector3 startPosition;
+    public class DOTweenAnimation : DOTweenComponent {
+        public AnimationCurve easeCurve;
+        public Vector3 endValueV3;
 
         public void DOPlay() {
-            if (tween != null && tween.IsPlaying()) return;
-            if (!hasStart) {
-                startPosition = transform.localPosition;
-                hasStart = true;
-            }
+            if (!CanPlay()) return;
+            ValueTweener<Vector3> t = ShortcutExtensions.LocalMove(transform, endValueV3, duration);
+            t.SetStart(startPosition);
+            t.curve = easeCurve;
+            tween = DOTweenDriver.Add(t);
+        }
+    }
+
+    public class DOTweenPath : DOTweenComponent {
+        public Vector3[] wayPoints;
+
+        public void DOPlay() {
+            if (!CanPlay()) return;
             Vector3[] points = new Vector3[(wayPoints != null ? wayPoints.Length : 0) + 1];
             points[0] = startPosition;
             for (int i = 1; i < points.Length; i++) points[i] = wayPoints[i - 1];
@@ -56,34 +56,18 @@ namespace DG.Tweening {
             tween = DOTweenDriver.Add(t);
         }
 
-        public void DORewind() {
-            if (tween != null) tween.killed = true;
-            tween = null;
-            if (hasStart) transform.localPosition = startPosition;
-        }
-
         // The point at fraction p of the path's total length (linear between points).
         static Vector3 PointAt(Vector3[] points, float p) {
             float total = 0f;
-            for (int i = 1; i < points.Length; i++) total += Distance(points[i - 1], points[i]);
+            for (int i = 1; i < points.Length; i++) total += (points[i] - points[i - 1]).magnitude;
             if (total <= 0f || p <= 0f) return points[0];
-            if (p >= 1f) return points[points.Length - 1];
             float left = p * total;
             for (int i = 1; i < points.Length; i++) {
-                float len = Distance(points[i - 1], points[i]);
-                if (left <= len && len > 0f) {
-                    float k = left / len;
-                    Vector3 a = points[i - 1], b = points[i];
-                    return new Vector3(a.x + (b.x - a.x) * k, a.y + (b.y - a.y) * k, a.z + (b.z - a.z) * k);
-                }
+                float len = (points[i] - points[i - 1]).magnitude;
+                if (left <= len && len > 0f) return Vector3.Lerp(points[i - 1], points[i], left / len);
                 left -= len;
             }
             return points[points.Length - 1];
-        }
-
-        static float Distance(Vector3 a, Vector3 b) {
-            float dx = b.x - a.x, dy = b.y - a.y, dz = b.z - a.z;
-            return (float)Math.Sqrt(dx * dx + dy * dy + dz * dz);
         }
     }
 }

@@ -16,17 +16,9 @@ namespace DG.Tweening {
             return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t);
         }
 
-        static Vector3 LerpV3(Vector3 a, Vector3 b, float t) {
-            return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
-        }
-
-        static Color LerpColor(Color a, Color b, float t) {
-            return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
-        }
-
         public static Tweener DOColor(this Graphic target, Color endValue, float duration) {
             return DOTweenDriver.Add(new ValueTweener<Color>(target, () => target.color, c => target.color = c,
-                LerpColor, endValue, duration));
+                Color.Lerp, endValue, duration));
         }
 
         public static Tweener DOFade(this Image target, float endAlpha, float duration) {
@@ -39,7 +31,7 @@ namespace DG.Tweening {
 
         public static Tweener DOScale(this Transform target, float endValue, float duration) {
             return DOTweenDriver.Add(new ValueTweener<Vector3>(target, () => target.localScale, v => target.localScale = v,
-                LerpV3, new Vector3(endValue, endValue, endValue), duration));
+                Vector3.Lerp, new Vector3(endValue, endValue, endValue), duration));
         }
 
         public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration) {
@@ -48,7 +40,7 @@ namespace DG.Tweening {
 
         internal static ValueTweener<Vector3> LocalMove(Transform target, Vector3 endValue, float duration) {
             return new ValueTweener<Vector3>(target, () => target.localPosition, v => target.localPosition = v,
-                LerpV3, endValue, duration);
+                Vector3.Lerp, endValue, duration);
         }
 
         public static Tweener DOLocalMoveY(this Transform target, float endValue, float duration) {
