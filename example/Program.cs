@@ -62,7 +62,7 @@ public static class Program {
 
     public static Button FindButton(string name, int index) {
         foreach (Button button in Object.FindObjectsOfType<Button>()) {
-            if (button.name == name && index-- == 0) return button;
+            if (button.name == name && !InHiddenDialog(button.transform) && index-- == 0) return button;
         }
         return null;
     }

@@ -412,7 +412,9 @@ public static class Scenes {
         for (int i = 0; i < GroundPieces; i++) list.Add(new DefaultScene.DefaultEntry(gwc.groundContainer.transform, "Ground", new Vector3(-9.6f + i * GroundWidth, -3.85f)));
         for (int i = 0; i < 6; i++) list.Add(new DefaultScene.DefaultEntry(gwc.snowOnGroundContainer.transform, "Snow", new Vector3(i * GroundWidth, -2.54f)));
         list.Add(new DefaultScene.DefaultEntry(gwc.elevatorContainer.transform, "Elevator", new Vector3(6, 0.5f)));
-        list.Add(new DefaultScene.DefaultEntry(gwc.obstacleContainer.transform, "BoxStackable", new Vector3(30, -2.85f)));
+        list.Add(new DefaultScene.DefaultEntry(gwc.obstacleContainer.transform, "BoxStackable", new Vector3(24, -2.85f)));
+        list.Add(new DefaultScene.DefaultEntry(gwc.obstacleContainer.transform, "Log", new Vector3(38, -3.1f)));
+        list.Add(new DefaultScene.DefaultEntry(gwc.obstacleContainer.transform, "BoxMulti", new Vector3(52, -2.85f)));
         for (int i = 0; i < 5; i++) list.Add(new DefaultScene.DefaultEntry(gwc.wallContainer.transform, "Wall", new Vector3(-9.6f + i * 6, 1.18f)));
         list.Add(new DefaultScene.DefaultEntry(gwc.wallContainer.transform, ".", Vector3.zero));
         for (int i = 0; i < 6; i++) list.Add(new DefaultScene.DefaultEntry(null, "WallWorld" + i, new Vector3(0, -20, 0)));
