@@ -150,6 +150,7 @@ namespace UnityEngine {
             }
             touching = now;
             foreach ((Collider2D a, Collider2D b) in begun) {
+                if (!a.enabled || !b.enabled) continue; // switched off by an earlier message of this step
                 if (a.isTrigger || b.isTrigger) {
                     Notify(a, owners[a], "OnTriggerEnter2D", b);
                     Notify(b, owners[b], "OnTriggerEnter2D", a);
