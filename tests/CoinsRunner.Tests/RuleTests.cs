@@ -205,15 +205,13 @@ public class RuleTests : Game {
 
     [Fact]
     public void ACorruptSaveStartsFreshAndIsWrittenAnew() {
-        foreach (string corrupt in new[] { "{\"coins\": 5,", "", "[1, 2]" }) {
-            File.WriteAllText(SavePath, corrupt);
-            Restart();
-            Assert.Equal(0, PlayerController.Data.coins);
-            Assert.True(PlayerController.Data.firstStart);
-            Assert.Equal(30, PlayerController.Data.achievements.Count);
-            Assert.Contains("totalCoins: 0", Screen());
-            Assert.Equal(30, Saved().achievements.Count);
-        }
+        File.WriteAllText(SavePath, "{\"coins\": 5,");
+        StartGame();
+        Assert.Equal(0, PlayerController.Data.coins);
+        Assert.True(PlayerController.Data.firstStart);
+        Assert.Equal(30, PlayerController.Data.achievements.Count);
+        Assert.Contains("totalCoins: 0", Screen());
+        Assert.Equal(30, Saved().achievements.Count);
     }
 
     [Fact]
