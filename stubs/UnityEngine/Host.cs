@@ -71,9 +71,14 @@ namespace UnityEngine {
         public static GameObject Prefab(GameObject go, string resourceName = null) {
             go.asset = true;
             roots.Remove(go);
-            foreach (Component c in go.transform.GetComponentsInChildren<Component>()) components.Remove(c);
+            Unlist(go);
             if (resourceName != null) prefabs[resourceName] = go;
             return go;
+        }
+
+        static void Unlist(GameObject go) {
+            foreach (Component c in go.components) components.Remove(c);
+            foreach (Transform child in go.transform.children) Unlist(child.gameObject);
         }
 
         internal static Object LoadResource(string name) {
