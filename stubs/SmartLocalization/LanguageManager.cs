@@ -36,10 +36,6 @@ namespace SmartLocalization {
         /// If the file does not exist the current texts stay and nobody is told.
         /// </summary>
         public void ChangeLanguage(string languageCode) {
-            if (string.IsNullOrEmpty(languageCode)) {
-                Console.Error.WriteLine("SmartLocalization: no language code given");
-                return;
-            }
             string path = Path.Combine(AppContext.BaseDirectory, "Localization", languageCode + ".txt");
             if (!File.Exists(path)) {
                 Console.Error.WriteLine("SmartLocalization: language file not found: " + path);
@@ -47,20 +43,11 @@ namespace SmartLocalization {
             }
 
             texts.Clear();
-            foreach (string rawLine in File.ReadAllLines(path, Encoding.UTF8)) {
-                string line = rawLine.TrimEnd('\r');
-                if (line.Trim().Length == 0) {
-                    continue;
-                }
+            foreach (string line in File.ReadAllLines(path, Encoding.UTF8)) {
                 int eq = line.IndexOf('=');
-                if (eq <= 0) {
-                    continue;
+                if (eq > 0) {
+                    texts[line.Substring(0, eq)] = line.Substring(eq + 1);
                 }
-                string key = line.Substring(0, eq).Trim();
-                if (key.Length == 0) {
-                    continue;
-                }
-                texts[key] = line.Substring(eq + 1);
             }
 
             Action listeners = OnChangeLanguage;

@@ -433,13 +433,13 @@ namespace UnityEngine {
             return Skip;
         }
 
-        static object NewSerializable(Type type) {
+        internal static object NewSerializable(Type type) {
             return type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
                 ? Activator.CreateInstance(type, true)
                 : RuntimeHelpers.GetUninitializedObject(type);
         }
 
-        static IEnumerable<FieldInfo> SerializedFields(Type type) {
+        internal static IEnumerable<FieldInfo> SerializedFields(Type type) {
             for (Type t = type; t != null && t != typeof(Object); t = t.BaseType) {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
                     if (f.IsInitOnly || f.IsNotSerialized) continue;

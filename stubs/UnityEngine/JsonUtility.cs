@@ -6,7 +6,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using System.Text;
 using System.Text.Json;
 
@@ -36,16 +35,9 @@ namespace UnityEngine {
             }
         }
 
-        static IEnumerable<FieldInfo> Fields(Type type) {
-            foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)) {
-                if (f.IsNotSerialized || f.IsInitOnly) continue;
-                if (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) yield return f;
-            }
-        }
-
         static void WriteObject(Utf8JsonWriter w, object obj) {
             w.WriteStartObject();
-            foreach (FieldInfo f in Fields(obj.GetType())) {
+            foreach (FieldInfo f in Host.SerializedFields(obj.GetType())) {
                 w.WritePropertyName(f.Name);
                 WriteValue(w, f.GetValue(obj), f.FieldType);
             }
@@ -76,10 +68,8 @@ namespace UnityEngine {
         }
 
         static object ReadObject(JsonElement e, Type type) {
-            object obj = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-                ? Activator.CreateInstance(type, true)
-                : RuntimeHelpers.GetUninitializedObject(type);
-            foreach (FieldInfo f in Fields(type)) {
+            object obj = Host.NewSerializable(type);
+            foreach (FieldInfo f in Host.SerializedFields(type)) {
                 JsonElement value;
                 if (e.TryGetProperty(f.Name, out value)) f.SetValue(obj, ReadValue(value, f.FieldType));
             }
