@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Text;
+using Spine;
 using UnityEngine;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
@@ -62,12 +63,13 @@ public static class Program {
 
     public static Button FindButton(string name, int index) {
         foreach (Button button in Object.FindObjectsOfType<Button>()) {
-            if (button.name == name && !InHiddenDialog(button.transform) && index-- == 0) return button;
+            if (button.name == name && Shown(button.transform) && index-- == 0) return button;
         }
         return null;
     }
 
-    // "--- t=SECONDS", a line "dialog NAME" for each visible dialog, "NAME: text" for each active Text outside hidden dialogs.
+    // "--- t=SECONDS", a line "dialog NAME" for each visible dialog, "NAME: text" for each active Text outside hidden dialogs,
+    // "buttons: NAME ..." that click reaches, "image NAME SPRITE" for each image shown, and the runner and world while a run is on.
     public static string ScreenText() {
         StringBuilder screen = new StringBuilder();
         screen.Append("--- t=").Append(Time.time.ToString("0.00", CultureInfo.InvariantCulture)).Append('\n');
@@ -77,7 +79,54 @@ public static class Program {
         foreach (Text text in Object.FindObjectsOfType<Text>()) {
             if (text.enabled && !InHiddenDialog(text.transform)) screen.Append(text.name).Append(": ").Append(text.text).Append('\n');
         }
+        List<string> buttons = new List<string>();
+        foreach (Button button in Object.FindObjectsOfType<Button>()) {
+            if (Shown(button.transform) && !buttons.Contains(button.name)) buttons.Add(button.name);
+        }
+        screen.Append("buttons: ").Append(string.Join(" ", buttons)).Append('\n');
+        foreach (Image image in Object.FindObjectsOfType<Image>()) {
+            if (image.enabled && image.sprite != null && Shown(image.transform)) screen.Append("image ").Append(image.name).Append(' ').Append(image.sprite.name).Append('\n');
+        }
+        GameWorldController world = MainController.i != null ? MainController.i.gameWorldController : null;
+        if (world != null && world.gameObject.activeInHierarchy) WorldText(screen, world, MainController.i.characterController);
         return screen.ToString();
+    }
+
+    // "runner X,Y ANIMATION [sword]", then "world: NAME X,Y | ..." for what lies in the camera's view, left to right.
+    static void WorldText(StringBuilder screen, GameWorldController world, CharacterController runner) {
+        // Track 0 plays the run, slide or fall; a jump (track 1) or an attack (track 2) plays over it while it lasts.
+        string animation = "-";
+        for (int i = 0; i < 3; i++) {
+            TrackEntry track = runner.skeletonAnimation.state.GetCurrent(i);
+            if (track != null && (i == 0 || track.animation.Duration > 0)) animation = track.animation.name;
+        }
+        screen.Append("runner ").Append(Position(runner.transform)).Append(' ').Append(animation);
+        screen.Append(runner.swordAnimation.gameObject.activeSelf ? " sword\n" : "\n");
+        Camera camera = Camera.main;
+        float half = camera.orthographicSize * camera.aspect;
+        List<Movable> seen = new List<Movable>();
+        foreach (AbstractContainer container in new AbstractContainer[] { world.obstacleContainer, world.raisedGroundContainer, world.groundContainer }) {
+            for (int i = 0; i < container.transform.childCount; i++) {
+                Movable movable = container.transform.GetChild(i).GetComponent<Movable>();
+                Ground ground = movable as Ground;
+                if (movable == null || !movable.gameObject.activeInHierarchy || ground != null && !ground.damagedGroundColliders.activeSelf) continue;
+                if (movable.getRightBoundPosition() > camera.transform.position.x - half && movable.getLeftBoundPosition() < camera.transform.position.x + half) seen.Add(movable);
+            }
+        }
+        seen.Sort((a, b) => a.transform.position.x.CompareTo(b.transform.position.x));
+        List<string> names = new List<string>();
+        foreach (Movable movable in seen) names.Add((movable is Ground ? "Hole" : movable.name.Replace("(Clone)", "")) + " " + Position(movable.transform));
+        screen.Append("world: ").Append(string.Join(" | ", names)).Append('\n');
+    }
+
+    static string Position(Transform t) {
+        return t.position.x.ToString("0.0", CultureInfo.InvariantCulture) + "," + t.position.y.ToString("0.0", CultureInfo.InvariantCulture);
+    }
+
+    // A button or picture can be seen and clicked unless it is scaled to zero or inside a hidden dialog.
+    static bool Shown(Transform t) {
+        Vector3 scale = t.lossyScale;
+        return scale.x != 0 && scale.y != 0 && !InHiddenDialog(t);
     }
 
     static bool InHiddenDialog(Transform t) {

@@ -139,7 +139,7 @@ public static class Scenes {
         menu.soundsImage.sprite = menu.soundsOnSprite;
         menu.totalCoins = Label("totalCoins", items.transform);
         menu.maxScore = Label("maxScore", items.transform);
-        menu.newAchievementImage = Img("NewAchievement", items.transform).GetComponent<RectTransform>();
+        menu.newAchievementImage = Img("NewAchievement", items.transform, new Sprite("NewAchievement", 1, 1)).GetComponent<RectTransform>();
         menu.newAchievementImage.localScale = Vector3.zero;
         menu.exitDialog = Dialog("ExitDialog", items.transform, GameDialog.GameDialogType.PAUSE);
         Btn("ExitYes", menu.exitDialog.transform, main.OnExitConfirmClicked);
@@ -244,8 +244,8 @@ public static class Scenes {
         for (int i = 0; i < 5; i++) gwc.livesIndicators[i] = Img("Life" + i, items.transform);
         gwc.fullLifeSprite = full;
         gwc.emptyLifeSprite = empty;
-        gwc.immortalityIndicator = Img("ImmortalityIndicator", items.transform);
-        gwc.doubleCoinsIndicator = Img("DoubleCoinsIndicator", items.transform);
+        gwc.immortalityIndicator = Img("ImmortalityIndicator", items.transform, new Sprite("ImmortalityIndicator", 1, 1));
+        gwc.doubleCoinsIndicator = Img("DoubleCoinsIndicator", items.transform, new Sprite("DoubleCoinsIndicator", 1, 1));
         gwc.imortalityBarHolder = Ui("ImmortalityBarHolder", items.transform);
         gwc.imortalityBar = Bar("imortalityBar", gwc.imortalityBarHolder.transform);
         gwc.doubleCoinsBarHolder = Ui("DoubleCoinsBarHolder", items.transform);
@@ -502,8 +502,10 @@ public static class Scenes {
         return label;
     }
 
-    static Image Img(string name, Transform parent) {
-        return Ui(name, parent).AddComponent<Image>();
+    static Image Img(string name, Transform parent, Sprite sprite = null) {
+        Image image = Ui(name, parent).AddComponent<Image>();
+        image.sprite = sprite;
+        return image;
     }
 
     static Button Btn(string name, Transform parent, UnityAction onClick) {

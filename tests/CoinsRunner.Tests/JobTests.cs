@@ -279,6 +279,7 @@ public class JobTests : Game {
         StartGame();
         StartRun();
         ClearRoad();
+        Do("wait 0.3");
         Do("click Pause");
         Assert.Contains("dialog PauseDialog", Screen());
         Assert.False(Physics2D.autoSimulation);
