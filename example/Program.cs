@@ -103,14 +103,15 @@ public static class Program {
         screen.Append("runner ").Append(Position(runner.transform)).Append(' ').Append(animation);
         screen.Append(runner.swordAnimation.gameObject.activeSelf ? " sword\n" : "\n");
         Camera camera = Camera.main;
-        float half = camera.orthographicSize * camera.aspect;
+        float left = camera.transform.position.x - camera.orthographicSize * camera.aspect;
+        float right = camera.transform.position.x + camera.orthographicSize * camera.aspect;
         List<Movable> seen = new List<Movable>();
         foreach (AbstractContainer container in new AbstractContainer[] { world.obstacleContainer, world.raisedGroundContainer, world.groundContainer }) {
             for (int i = 0; i < container.transform.childCount; i++) {
                 Movable movable = container.transform.GetChild(i).GetComponent<Movable>();
                 Ground ground = movable as Ground;
                 if (movable == null || !movable.gameObject.activeInHierarchy || ground != null && !ground.damagedGroundColliders.activeSelf) continue;
-                if (movable.getRightBoundPosition() > camera.transform.position.x - half && movable.getLeftBoundPosition() < camera.transform.position.x + half) seen.Add(movable);
+                if (movable.getRightBoundPosition() > left && movable.getLeftBoundPosition() < right) seen.Add(movable);
             }
         }
         seen.Sort((a, b) => a.transform.position.x.CompareTo(b.transform.position.x));
