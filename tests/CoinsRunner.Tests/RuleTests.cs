@@ -204,6 +204,20 @@ public class RuleTests : Game {
     }
 
     [Fact]
+    public void GeneratorKeepsTheNewObstacleLastWhenAPowerUpGoesBeforeIt() {
+        StartGame();
+        StartRun();
+        World.TOTAL_DISTANCE = 30;
+        ((Ground)World.groundContainer.movables[0]).setState(GroundContainer.GroundState.DAMAGED, World.groundContainer);
+        ObstacleContainer obstacles = World.obstacleContainer;
+        Movable before = obstacles.getLastMovable();
+        World.worldGenerator.notifyGenerator(obstacles);
+        Assert.Contains(obstacles.movables, m => m is Collectable && m.tag != "Coin" && m.getLeftBoundPosition() > before.getRightBoundPosition());
+        Assert.IsAssignableFrom<Obstacle>(obstacles.getLastMovable());
+        Assert.NotSame(before, obstacles.getLastMovable());
+    }
+
+    [Fact]
     public void ACorruptSaveStartsFreshAndIsWrittenAnew() {
         File.WriteAllText(SavePath, "{\"coins\": 5,");
         StartGame();
