@@ -302,7 +302,7 @@ public static class Scenes {
             Box("TorsoCollider", runner.transform, new Vector3(0, 0.35f), new Vector2(0.5f, 1f), "Player"),
             Box("TorsoColliderDead", runner.transform, new Vector3(0, -0.15f), new Vector2(1.2f, 0.4f), "Player"),
             Box("FootRCollider", runner.transform, new Vector3(0.12f, 0.025f), new Vector2(0.2f, 17f), "Player"),
-            Box("FootLCollider", runner.transform, new Vector3(-0.12f, 0.025f), new Vector2(0.2f, 0.85f), "Player")
+            Box("FootLCollider", runner.transform, new Vector3(-0.12f, 0.025f), new Vector2(0.2f, 0.5f), "Player")
         };
         character.boxColliders[2].transform.localScale = new Vector3(1, 0.05f, 1);
 

@@ -187,7 +187,7 @@ public class JobTests : Game {
         Assert.True(Runner.rigidBody.velocity.y < 10f);
         Do("wait 2");
         Assert.True(Runner.isOnTheGround);
-        Assert.Equal(-2.95f, Runner.transform.position.y, 2);
+        Assert.Equal(-3.125f, Runner.transform.position.y, 2);
 
         Do("key S");
         Assert.True(Runner.isSliding);
