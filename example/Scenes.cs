@@ -295,7 +295,6 @@ public static class Scenes {
         body.gravityScale = 3;
         body.mass = 2;
         runner.AddComponent<SkeletonAnimation>();
-        character.isDoubleCoins = false;
         character.meshRenderer = runner.AddComponent<MeshRenderer>();
         character.meshRenderer.bounds = new Bounds(Vector3.zero, new Vector3(0.8f, 1.2f, 0));
         character.boxColliders = new BoxCollider2D[] {

@@ -237,6 +237,14 @@ public class JobTests : Game {
         Do("wait 4");
         Assert.False(Runner.isDoubleCoins);
         Assert.False(Runner.isImmortal);
+
+        Place(0, -3);
+        Do("wait 0.5");
+        Drop(1, -3);
+        Do("wait 2.5");
+        Assert.Equal(1, World.LIVES);
+        Assert.True(Runner.isImmortal);
+        Assert.True(World.immortalityIndicator.enabled);
     }
 
     [Fact]
@@ -430,10 +438,10 @@ public class JobTests : Game {
         ClearRoad();
         Assert.Equal("animation", World.elevatorContainer.movables[0].GetComponent<ElevatorAutoAnim>().s1.state.GetCurrent(0).animation.name);
         SpriteRenderer shadow = Object.FindObjectsOfType<ShadowDimmer>()[0].shadows[0];
-        Assert.Equal(0.85f, shadow.color.a, 2);
+        Assert.Equal(0.99f, shadow.color.a, 2);
         Do("key W");
         Do("wait 0.25");
-        Assert.True(shadow.color.a < 0.7f);
+        Assert.True(shadow.color.a < 0.84f);
 
         LightningEffect lightning = null;
         DecorContainer decors = null;
@@ -473,6 +481,10 @@ public class JobTests : Game {
         decors.moveContent(0.1f);
         foregrounds.moveContent(0.1f);
         Do("wait 2");
+        Assert.Same(kept, Assert.Single(decors.movables));
+        Assert.Equal(1, decors.transform.childCount);
+        Host.Load(() => decors.addOnPosition(NewDecor(decors.transform, 30), 30));
+        decors.clearInvisible();
         Assert.Same(kept, Assert.Single(decors.movables));
         Assert.Equal(1, decors.transform.childCount);
         Assert.Equal(0, foregrounds.transform.childCount);
@@ -531,6 +543,7 @@ public class JobTests : Game {
         });
         Assert.Equal(new[] { 1.5f, 0.5f, 5f, 2f }, wall.calculateBounds());
         Assert.Equal(new Vector3(5, 2, 0), wall.combinedSize);
+        Assert.Equal(new[] { 1.5f, 3.5f }, new[] { wall.getBottomBoundPosition(), wall.getTopBoundPosition() });
 
         wall.gameObject.AddComponent<MeshFilter>().sharedMesh = new Mesh { bounds = new Bounds(Vector3.zero, new Vector3(4, 6, 0)) };
         Assert.Equal(new[] { 0f, 0f, 4f, 6f }, wall.calculateBounds());

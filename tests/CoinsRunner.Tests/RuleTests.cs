@@ -166,7 +166,7 @@ public class RuleTests : Game {
         float[] speeds = { 10, 12, 14, 14 };
         foreach (float speed in speeds) {
             g.notifyGenerator(500f);
-            Do("wait 1.2");
+            Do("wait 2.2");
             Assert.Equal(speed, World.SPEED, 1);
         }
 
@@ -215,6 +215,8 @@ public class RuleTests : Game {
         Assert.Contains(obstacles.movables, m => m is Collectable && m.tag != "Coin" && m.getLeftBoundPosition() > before.getRightBoundPosition());
         Assert.IsAssignableFrom<Obstacle>(obstacles.getLastMovable());
         Assert.NotSame(before, obstacles.getLastMovable());
+        Movable further = obstacles.addOnPosition(Object.Instantiate(obstacles.obstaclePrefabs[0], obstacles.transform), obstacles.getLastMovable().t.localPosition.x + 5);
+        Assert.Same(further, obstacles.getLastMovable());
     }
 
     [Fact]

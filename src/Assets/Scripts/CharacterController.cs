@@ -37,7 +37,7 @@ public class CharacterController : MonoBehaviour
 	public bool isInSlideLock;
 
 	public bool isImmortal = true;
-	public bool isDoubleCoins = true;
+	public bool isDoubleCoins;
 
 	[Space]
 	[Header("Power UPs")]
@@ -930,7 +930,7 @@ public class CharacterController : MonoBehaviour
             widthDelta = displayWidth / steps;
             MainController.i.gameWorldController.imortalityBar.sizeDelta = new Vector2(displayWidth, 53);
 
-            for (int i = 0; i < steps; i++)
+            for (int i = 0; i < steps && !powerUp1; i++)
             {
                 MainController.i.gameWorldController.imortalityBar.sizeDelta -= new Vector2(widthDelta, 0);
                 yield return new WaitForEndOfFrame();
@@ -940,10 +940,13 @@ public class CharacterController : MonoBehaviour
                     yield return new WaitForEndOfFrame();
                 }
             }
-            MainController.i.gameWorldController.imortalityBar.sizeDelta = new Vector2(0, 53);
-            isImmortal = false;
-            MainController.i.gameWorldController.imortalityBarHolder.SetActive(false);
-            MainController.i.gameWorldController.immortalityIndicator.enabled = false;
+            if (!powerUp1)
+            {
+                MainController.i.gameWorldController.imortalityBar.sizeDelta = new Vector2(0, 53);
+                isImmortal = false;
+                MainController.i.gameWorldController.imortalityBarHolder.SetActive(false);
+                MainController.i.gameWorldController.immortalityIndicator.enabled = false;
+            }
             powerUp2 = false;
         }
 

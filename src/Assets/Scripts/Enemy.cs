@@ -33,7 +33,7 @@ public class Enemy : Obstacle {
 			skeletonAnimation = GetComponent<SkeletonAnimation>();
 		}
 
-		if (new System.Random().Next(0, 99) < 50) {
+		if (Random.Range(0, 99) < 50) {
 			enemySuffix = "2";
 		}
 	}

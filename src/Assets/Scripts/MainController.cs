@@ -254,7 +254,7 @@ public class MainController : MonoBehaviour {
     float lastExitDialogTime = 0f;
     void Update()
     {
-        if( Input.GetKey( KeyCode.Escape ) == true && menuWorldController.isActiveAndEnabled == true && Time.time >= (lastExitDialogTime + 0.20f) ) {
+        if( Input.GetKeyDown( KeyCode.Escape ) == true && menuWorldController.isActiveAndEnabled == true && Time.time >= (lastExitDialogTime + 0.20f) ) {
 
             if( menuWorldController.exitDialog.dialogVisible == true ) {
                 OnExitConfirmClicked();

@@ -25,7 +25,7 @@ public class ShadowDimmer : MonoBehaviour
 
                 if (distance >= shadowThreshold)
                 {
-                    float newAlpha = (maxAlpha / shadowRange) * (shadowRange - distance - shadowThreshold);
+                    float newAlpha = (maxAlpha / shadowRange) * (shadowRange - (distance - shadowThreshold));
                     shadows[i].color = new Color(1f, 1f, 1f, newAlpha / 255);
                 }
                 else

@@ -361,7 +361,7 @@ public class WorldGenerator : MonoBehaviour
 
             if (canGetPowerUp(false))
             {
-                obsc.addOnPosition(getPowerUp(container), end2 - (power / 2f) * per, true);
+                obsc.addOnPosition(getPowerUp(container), end2 - distance / 2f, true);
             }
             else
             {

@@ -25,6 +25,7 @@ public class AchievementEntry : MonoBehaviour {
     public bool reloadAchievementEntry() {
         AchievementsController.Achievement achievementData = PlayerController.Data.achievements[ID];
         if (achievementData.claimed) {
+            claimBtn.interactable = false;
             claimBtn.transform.DOScale(0, 0.1f).OnComplete(() => { claimBtn.gameObject.SetActive(false);});
             reward.text = "";
             progress.text = "✓";

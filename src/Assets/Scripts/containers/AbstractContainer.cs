@@ -111,7 +111,7 @@ public abstract class AbstractContainer : MonoBehaviour {
 		
 		// assign last Movable
 		if (!doNotAssignLastMovable) {
-			if (lastMovable == null || xPosition < lastMovable.t.localPosition.x) {
+			if (lastMovable == null || xPosition > lastMovable.t.localPosition.x) {
 				lastMovable = movable;
 			}
 		}
@@ -121,7 +121,7 @@ public abstract class AbstractContainer : MonoBehaviour {
 	public Movable addAboveLastRelative(Movable movable, float deltaY) {
 		// if no last or last not on screen, add right next to the screen edge
 		if (lastMovable == null || lastMovable.getRightBoundPosition() <= -MainController.CAMERA_W) {
-			addAfterRightScreenEdge(movable, deltaY);
+			addAfterRightScreenEdge(movable);
 		} else {
 			if (lastMovable is Obstacle) {
 				((Obstacle)lastMovable).attachedMovable = movable;
@@ -151,7 +151,9 @@ public abstract class AbstractContainer : MonoBehaviour {
 		// find suitable value for moving containter
 		for (int i = 0; i < movables.Count; i++) {
 			if (movables[i] != null && movables[i].getRightBoundPosition() <= -MainController.CAMERA_W) {
-				DoIfOutOfScreen(movables[i]);
+				Movable movable = movables[i];
+				DoIfOutOfScreen(movable);
+				if (i < movables.Count && movables[i] != movable) i--;
 			}
 			if (movables.Count == 0) return;
 		}
@@ -186,8 +188,8 @@ public abstract class AbstractContainer : MonoBehaviour {
 			Debug.Log("WARNING: No movables in list! Class" + GetType().Name);
 			return null;
 		}
-		Debug.Log("Last movable null - return last in list" + GetType().Name);
-		return movables[movables.Count - 1]; // real last movable
+		Debug.Log("Return first in list" + GetType().Name);
+		return movables[0];
 	}
 	
 	public int getMovablesCount() {

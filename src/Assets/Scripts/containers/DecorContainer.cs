@@ -11,7 +11,7 @@ public class DecorContainer : AbstractContainer  {
 	protected override void DoIfOutOfScreen(Movable movable) {
 		base.DoIfOutOfScreen(movable);
 		Destroy(movable.gameObject);
-		movables.RemoveAt(0);
+		movables.Remove(movable);
 	}
 	
 	protected override void DoRightAfterMove() {
@@ -22,7 +22,7 @@ public class DecorContainer : AbstractContainer  {
 	public void clearInvisible() {
 		for (int i = 0; i < movables.Count; i++) {
 			if (movables[i].getLeftBoundPosition() > MainController.CAMERA_W) {
-				Destroy(movables[i]);
+				DestroyImmediate(movables[i].gameObject);
 			}
 		}
 		movables.RemoveAll(item => item == null);

@@ -138,7 +138,7 @@ public class ObstacleContainer : AbstractContainer {
 				Movable movable = movables[i];
 				if (movable is Obstacle) {
 					if (((Obstacle)movable).attachedMovableContainer != null) {
-						((Obstacle)movable).attachedMovableContainer.movables.Remove(movable);
+						((Obstacle)movable).attachedMovableContainer.movables.Remove(((Obstacle)movable).attachedMovable);
 					}
 					if (((Obstacle)movable).attachedMovable != null) {
 						Destroy(((Obstacle)movable).attachedMovable.gameObject);

@@ -14,9 +14,9 @@ public class Foreground : Movable
     protected override void Awake()
     {
         base.Awake();
-        if (spriteRenderer == null)
+        if (spriteRenderer[0] == null)
         {
-            spriteRenderer.Add(t.GetChild(0).GetComponent<SpriteRenderer>());
+            spriteRenderer[0] = t.GetChild(0).GetComponent<SpriteRenderer>();
         }
         if (type == ForegroundContainer.ForegroundType.MIDDLE)
         {

@@ -69,12 +69,12 @@ public abstract class Movable : MonoBehaviour
     }
     public virtual float getBottomBoundPosition()
     {
-        return t.position.y - getWorldSize().y / 2;
+        return t.position.y + centerYOffset - getWorldSize().y / 2;
     }
 
     public virtual float getTopBoundPosition()
     {
-        return t.position.y + getWorldSize().y / 2;
+        return t.position.y + centerYOffset + getWorldSize().y / 2;
     }
 
     void OnDrawGizmosSelected()

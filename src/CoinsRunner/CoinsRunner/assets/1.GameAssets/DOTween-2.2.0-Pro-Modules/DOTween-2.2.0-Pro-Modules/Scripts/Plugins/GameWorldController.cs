@@ -308,7 +308,7 @@ public class GameWorldController : MonoBehaviour {
     IEnumerator speedIncreaseCoroutine(float newSpeed, float timeToIncrease) {
         float oldSpeed = SPEED;
         float speedDiff = newSpeed - oldSpeed;
-        float deltaInc = speedDiff / FPS;
+        float deltaInc = speedDiff / (FPS * timeToIncrease);
         while (SPEED < oldSpeed + speedDiff) {
             
             SPEED += deltaInc;
