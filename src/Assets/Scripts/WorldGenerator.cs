@@ -25,7 +25,7 @@ public class WorldGenerator : MonoBehaviour
     public float lastPowerUpPosition_M = 0;
     float lastPowerUp = -1;
 
-    private GameWorldController containers;
+    private GameWorldController gameWorldController;
 
     private LevelTiers levelTier;
 
@@ -44,9 +44,9 @@ public class WorldGenerator : MonoBehaviour
 
     private void Awake()
     {
-        if (containers == null)
+        if (gameWorldController == null)
         {
-            containers = GetComponent<GameWorldController>();
+            gameWorldController = GetComponent<GameWorldController>();
         }
     }
 
@@ -66,22 +66,22 @@ public class WorldGenerator : MonoBehaviour
 
         if (tierStartDistance.Length > ((int)levelTier + 1) && distanceInMeters > tierStartDistance[(int)levelTier + 1])
         {
-            if ((int)levelTier == 0)
+            if (levelTier == LevelTiers.TIER_1)
             {
                 levelTier = LevelTiers.TIER_2;
-                containers.increaseSpeed(SpeedPerTier[(int)levelTier], 2);
+                gameWorldController.increaseSpeed(SpeedPerTier[(int)levelTier], 2);
                 Debug.Log("Change level tier to: " + levelTier + " " + distanceInMeters);
             }
             else if (levelTier == LevelTiers.TIER_2)
             {
                 levelTier = LevelTiers.TIER_3;
-                containers.increaseSpeed(SpeedPerTier[(int)levelTier], 2);
+                gameWorldController.increaseSpeed(SpeedPerTier[(int)levelTier], 2);
                 Debug.Log("Change level tier to: " + levelTier + " " + distanceInMeters);
             }
             else if (levelTier == LevelTiers.TIER_3)
             {
                 levelTier = LevelTiers.TIER_4;
-                containers.increaseSpeed(SpeedPerTier[(int)levelTier], 2);
+                gameWorldController.increaseSpeed(SpeedPerTier[(int)levelTier], 2);
                 Debug.Log("Change level tier to: " + levelTier + " " + distanceInMeters);
             }
         }
@@ -98,14 +98,14 @@ public class WorldGenerator : MonoBehaviour
 
         for (int i = 0; i < containers.Length; i++)
         {
-            List<Movable> cnt = containers[i].movables;
+            List<Movable> movables = containers[i].movables;
 
-            for (int j = 0; j < cnt.Count; j++)
+            for (int j = 0; j < movables.Count; j++)
             {
-                if (cnt[j] != null)
+                if (movables[j] != null)
                 {
-                    if (cnt[j].getRightBoundPosition() > xStart && cnt[j].getRightBoundPosition() < xEnd ||
-                        cnt[j].getLeftBoundPosition() > xStart && cnt[j].getLeftBoundPosition() < xEnd)
+                    if (movables[j].getRightBoundPosition() > xStart && movables[j].getRightBoundPosition() < xEnd ||
+                        movables[j].getLeftBoundPosition() > xStart && movables[j].getLeftBoundPosition() < xEnd)
                     {
                         result = true;
                     }
@@ -128,32 +128,30 @@ public class WorldGenerator : MonoBehaviour
                     containsWorld = true;
                 }
             }
+            if (((Wall)container.outOfScreen).GetState() == WallContainer.WallState.VARIANT)
             {
-                if (((Wall)container.outOfScreen).GetState() == WallContainer.WallState.VARIANT)
-                {
-                    container.movables.Remove(container.outOfScreen);
-                    containsWorld = false;
-                    return;
-                }
-                if (!containsWorld)
-                {
-                    container.addRightAfterLastMovable(((WallContainer)container).GetRandomVariantWorld());
-                    containsWorld = true;
-                }
-                container.pushRightAfterLastMovable(container.outOfScreen);
-
+                container.movables.Remove(container.outOfScreen);
+                containsWorld = false;
+                return;
             }
+            if (!containsWorld)
+            {
+                container.addRightAfterLastMovable(((WallContainer)container).GetRandomVariantWorld());
+                containsWorld = true;
+            }
+            container.pushRightAfterLastMovable(container.outOfScreen);
+
             return;
         }
         else if (container is GroundContainer)
         {
-            if (generateGroundHole && !isSomethingInRange(container.getLastMovable().getRightBoundPosition(), container.getLastMovable().getRightBoundPosition() + container.getLastMovable().getWorldSize().x, new AbstractContainer[] { containers.obstacleContainer, containers.raisedGroundContainer }))
+            if (generateGroundHole && !isSomethingInRange(container.getLastMovable().getRightBoundPosition(), container.getLastMovable().getRightBoundPosition() + container.getLastMovable().getWorldSize().x, new AbstractContainer[] { gameWorldController.obstacleContainer, gameWorldController.raisedGroundContainer }))
             {
                 ((Ground)container.outOfScreen).setState(GroundContainer.GroundState.DAMAGED, container);
 
                 container.pushRightAfterLastMovable(container.outOfScreen);
                 generateGroundHole = false;
-                notifyGenerator(containers.obstacleContainer);
+                notifyGenerator(gameWorldController.obstacleContainer);
             }
             else
             {
@@ -169,8 +167,8 @@ public class WorldGenerator : MonoBehaviour
             if (rgc.getMovablesCount() == 1)
             {
 
-                notifyGenerator(containers.obstacleContainer);
-                positionOfTheLastRG_M = containers.TOTAL_DISTANCE;
+                notifyGenerator(gameWorldController.obstacleContainer);
+                positionOfTheLastRG_M = gameWorldController.TOTAL_DISTANCE;
             }
             if (rgc.isThereRaisedGround())
             {
@@ -179,45 +177,45 @@ public class WorldGenerator : MonoBehaviour
             generateRaisedGround = false;
 
             float obstacleContainterPosition = 0;
-            if (containers.obstacleContainer.getLastMovable() != null)
+            if (gameWorldController.obstacleContainer.getLastMovable() != null)
             {
-                obstacleContainterPosition = containers.obstacleContainer.getLastMovable().getRightBoundPosition();
+                obstacleContainterPosition = gameWorldController.obstacleContainer.getLastMovable().getRightBoundPosition();
             }
             float safeDistanceFromObstacle = 8;
             rgc.addOnPosition(Instantiate(rgc.raisedGroundPrefabs[2], container.transform), obstacleContainterPosition + safeDistanceFromObstacle);
 
-            int numberOfDecors = 0;
+            int numberOfMiddlePieces = 0;
             if (randomChance(50))
             {
-                numberOfDecors = 6;
+                numberOfMiddlePieces = 6;
             }
             else
             {
-                numberOfDecors = 14;
+                numberOfMiddlePieces = 14;
             }
 
-            for (int i = 0; i < numberOfDecors; i++)
+            for (int i = 0; i < numberOfMiddlePieces; i++)
             {
                 rgc.addRightAfterLastMovable(Instantiate(rgc.raisedGroundPrefabs[1], container.transform));
             }
             rgc.addRightAfterLastMovable(Instantiate(rgc.raisedGroundPrefabs[0], container.transform));
 
-            float rgDistance = ((rgc.getLastMovable().t.localPosition.x) - (obstacleContainterPosition + safeDistanceFromObstacle) + rgc.getLastMovable().getWorldSize().x) / (numberOfDecors / 3f) + 1;
+            float rgDistance = ((rgc.getLastMovable().t.localPosition.x) - (obstacleContainterPosition + safeDistanceFromObstacle) + rgc.getLastMovable().getWorldSize().x) / (numberOfMiddlePieces / 3f) + 1;
 
-            float temp = (numberOfDecors == 6) ? numberOfDecors / 3f : (numberOfDecors / 3f - 1);
+            float spotCount = (numberOfMiddlePieces == 6) ? numberOfMiddlePieces / 3f : (numberOfMiddlePieces / 3f - 1);
 
             int powerUpPosition = -1;
 
             if (canGetPowerUp(true))
             {
-                powerUpPosition = UnityEngine.Random.Range(0, (int)temp);
+                powerUpPosition = UnityEngine.Random.Range(0, (int)spotCount);
             }
 
-            for (int i = 0; i < temp; i++)
+            for (int i = 0; i < spotCount; i++)
             {
                 if (i == powerUpPosition)
                 {
-                    Movable pu = containers.obstacleContainer.addOnPosition(getPowerUp(container), obstacleContainterPosition + safeDistanceFromObstacle + rgDistance * i, true);
+                    Movable pu = gameWorldController.obstacleContainer.addOnPosition(getPowerUp(container), obstacleContainterPosition + safeDistanceFromObstacle + rgDistance * i, true);
                     pu.t.Translate(new Vector3(pu.getObjectWidth() / 2, 3.8f, 0));
                     Debug.Log("POWERUP NA POSCHODI");
                     continue;
@@ -229,13 +227,13 @@ public class WorldGenerator : MonoBehaviour
                     {
                         for (int j = -1; j <= 1; j++)
                         {
-                            Movable migliacci = containers.obstacleContainer.addOnPosition(Instantiate(containers.obstacleContainer.collectablePrefabs[0], containers.obstacleContainer.transform), obstacleContainterPosition + safeDistanceFromObstacle + rgDistance * i, true);
-                            migliacci.t.Translate(new Vector3(migliacci.getObjectWidth() / 2 + j * 1.5f, 3.6f + k * 1.5f, 0));
+                            Movable coin = gameWorldController.obstacleContainer.addOnPosition(Instantiate(gameWorldController.obstacleContainer.collectablePrefabs[0], gameWorldController.obstacleContainer.transform), obstacleContainterPosition + safeDistanceFromObstacle + rgDistance * i, true);
+                            coin.t.Translate(new Vector3(coin.getObjectWidth() / 2 + j * 1.5f, 3.6f + k * 1.5f, 0));
                         }
                     }
                     continue;
                 }
-                Movable enemy = containers.obstacleContainer.addOnPosition(Instantiate(containers.obstacleContainer.getObstaclePrefabFromType(Obstacle.ObstacleType.ENEMY), containers.obstacleContainer.transform), obstacleContainterPosition + safeDistanceFromObstacle + rgDistance * i, true);
+                Movable enemy = gameWorldController.obstacleContainer.addOnPosition(Instantiate(gameWorldController.obstacleContainer.getObstaclePrefabFromType(Obstacle.ObstacleType.ENEMY), gameWorldController.obstacleContainer.transform), obstacleContainterPosition + safeDistanceFromObstacle + rgDistance * i, true);
                 enemy.t.Translate(new Vector3(enemy.getObjectWidth() / 2, 5.8f, 0));
             }
             return;
@@ -261,43 +259,43 @@ public class WorldGenerator : MonoBehaviour
                 return;
             }
             float distanceToSpawnNextObstacle = 0;
-            float distanceToFarenhight = 0;
+            float distancePastHole = 0;
             bool noJumpOver = false;
 
-            if (!containers.raisedGroundContainer.isThereRaisedGround() && !containers.groundContainer.isThereDamagedGround() && randomChance(50))
+            if (!gameWorldController.raisedGroundContainer.isThereRaisedGround() && !gameWorldController.groundContainer.isThereDamagedGround() && randomChance(50))
             {
                 generateGroundHole = true;
                 Debug.Log("Sprav dzuru");
                 return;
             }
 
-            distanceToSpawnNextObstacle = UnityEngine.Random.Range(ObstacleDistancesPerTier[(int)levelTier].x, ObstacleDistancesPerTier[(int)levelTier].y) + distanceToFarenhight;
+            distanceToSpawnNextObstacle = UnityEngine.Random.Range(ObstacleDistancesPerTier[(int)levelTier].x, ObstacleDistancesPerTier[(int)levelTier].y) + distancePastHole;
 
             float end = lastMovable.getRightBoundPosition() + distanceToSpawnNextObstacle;
 
-            if (isSomethingInRange(end - 1f, end + 1f, new AbstractContainer[] { containers.raisedGroundContainer }))
+            if (isSomethingInRange(end - 1f, end + 1f, new AbstractContainer[] { gameWorldController.raisedGroundContainer }))
             {
                 noJumpOver = true;
             }
 
             Obstacle.ObstacleType type;
 
-            if (containers.groundContainer.isThereDamagedGround())
+            if (gameWorldController.groundContainer.isThereDamagedGround())
             {
-                Movable dmg = containers.groundContainer.getDamagedGroundMovable();
+                Movable dmg = gameWorldController.groundContainer.getDamagedGroundMovable();
                 if (dmg.getRightBoundPosition() > end)
                 {
-                    distanceToFarenhight += dmg.getRightBoundPosition() - (end) + (dmg.getObjectWidth() * 1.65f + 1f);
+                    distancePastHole += dmg.getRightBoundPosition() - (end) + (dmg.getObjectWidth() * 1.65f + 1f);
                 }
             }
-            distanceToSpawnNextObstacle += distanceToFarenhight;
+            distanceToSpawnNextObstacle += distancePastHole;
 
-            type = getObstacleType(noJumpOver, containers.raisedGroundContainer.isThereRaisedGround());
+            type = getObstacleType(noJumpOver, gameWorldController.raisedGroundContainer.isThereRaisedGround());
 
             int counter = 0;
             while (type == ((Obstacle)lastMovable).type && counter < 2)
             {
-                type = getObstacleType(noJumpOver, containers.raisedGroundContainer.isThereRaisedGround());
+                type = getObstacleType(noJumpOver, gameWorldController.raisedGroundContainer.isThereRaisedGround());
                 counter++;
             }
 
@@ -318,7 +316,7 @@ public class WorldGenerator : MonoBehaviour
                         }
                         else
                         {
-                            obsc.addAboveLastRelative(Instantiate(obsc.getObstaclePrefabFromType(Obstacle.ObstacleType.ENEMY), container.transform), 0f - 0.91f);
+                            obsc.addAboveLastRelative(Instantiate(obsc.getObstaclePrefabFromType(Obstacle.ObstacleType.ENEMY), container.transform), -0.91f);
                         }
                     }
                     break;
@@ -338,16 +336,16 @@ public class WorldGenerator : MonoBehaviour
                         {
                             if (canGetPowerUp(false))
                             {
-                                obsc.addAboveLastRelative(getPowerUp(container), 0f + 1.59f);
+                                obsc.addAboveLastRelative(getPowerUp(container), 1.59f);
                             }
                             else
                             {
-                                obsc.addAboveLastRelative(Instantiate(obsc.getObstaclePrefabFromType(Obstacle.ObstacleType.ENEMY), container.transform), 0f + 0.2f);
+                                obsc.addAboveLastRelative(Instantiate(obsc.getObstaclePrefabFromType(Obstacle.ObstacleType.ENEMY), container.transform), 0.2f);
                             }
                         }
                         else
                         {
-                            obsc.addAboveLastRelative(Instantiate(obsc.collectablePrefabs[0], container.transform), 0f + 1.59f);
+                            obsc.addAboveLastRelative(Instantiate(obsc.collectablePrefabs[0], container.transform), 1.59f);
                         }
                     }
                     break;
@@ -355,9 +353,9 @@ public class WorldGenerator : MonoBehaviour
 
             float end2 = obsc.getLastMovable().getLeftBoundPosition() - obsc.collectablePrefabs[0].getWorldSize().x * 1.5f;
             float distance = end2 - ((lastMovable.getRightBoundPosition() + obsc.collectablePrefabs[0].getWorldSize().x * 1.5f));
-            float perSpace = 1.25f;
-            int power = (int)(distance / perSpace);
-            float per = distance / power;
+            float minCoinSpacing = 1.25f;
+            int coinCount = (int)(distance / minCoinSpacing);
+            float coinSpacing = distance / coinCount;
 
             if (canGetPowerUp(false))
             {
@@ -365,17 +363,17 @@ public class WorldGenerator : MonoBehaviour
             }
             else
             {
-                for (int i = 1; i <= power; i++)
+                for (int i = 1; i <= coinCount; i++)
                 {
-                    obsc.addOnPosition(Instantiate(obsc.collectablePrefabs[0], container.transform), end2 - i * per, true);
+                    obsc.addOnPosition(Instantiate(obsc.collectablePrefabs[0], container.transform), end2 - i * coinSpacing, true);
                 }
             }
 
             // Raised ground
 
-            if ((int)levelTier > 0 && generateRaisedGround)
+            if (levelTier > LevelTiers.TIER_1 && generateRaisedGround)
             {
-                notifyGenerator(containers.raisedGroundContainer);
+                notifyGenerator(gameWorldController.raisedGroundContainer);
             }
 
             return;
@@ -388,26 +386,26 @@ public class WorldGenerator : MonoBehaviour
     {
         bool chance = raisedGround || randomChance(1);
 
-        if (containers.TOTAL_DISTANCE > minDistanceBetweenPowerUP_M + lastPowerUpPosition_M | chance)
+        if (gameWorldController.TOTAL_DISTANCE > minDistanceBetweenPowerUP_M + lastPowerUpPosition_M | chance)
         {
-            bool flag = false;
+            bool canGet = false;
             if ((PlayerController.Data.livesUpgradeLevel + 1) > MainController.i.gameWorldController.LIVES)
             {
-                flag = true;
+                canGet = true;
             }
 
             if (lastPowerUp >= 30 && !MainController.i.characterController.isImmortal)
             {
-                flag = true;
+                canGet = true;
             }
 
             if (!MainController.i.characterController.isDoubleCoins)
             {
                 if (lastPowerUp < 30 || lastPowerUp >= 70)
-                    flag = true;
+                    canGet = true;
             }
 
-            return flag;
+            return canGet;
         }
         else
         {
@@ -427,7 +425,7 @@ public class WorldGenerator : MonoBehaviour
             lastPowerUp = value;
             lastPowerUpPosition_M = MainController.i.gameWorldController.TOTAL_DISTANCE;
 
-            return Instantiate(containers.obstacleContainer.collectablePrefabs[1], container.transform);
+            return Instantiate(gameWorldController.obstacleContainer.collectablePrefabs[1], container.transform);
         }
         else if (value < 70)
         {
@@ -438,7 +436,7 @@ public class WorldGenerator : MonoBehaviour
                 lastPowerUp = value;
                 lastPowerUpPosition_M = MainController.i.gameWorldController.TOTAL_DISTANCE;
 
-                return Instantiate(containers.obstacleContainer.collectablePrefabs[3], container.transform);
+                return Instantiate(gameWorldController.obstacleContainer.collectablePrefabs[3], container.transform);
             }
         }
         if ((PlayerController.Data.livesUpgradeLevel + 1) == MainController.i.gameWorldController.LIVES)
@@ -448,7 +446,7 @@ public class WorldGenerator : MonoBehaviour
         lastPowerUp = value;
         lastPowerUpPosition_M = MainController.i.gameWorldController.TOTAL_DISTANCE;
 
-        return Instantiate(containers.obstacleContainer.collectablePrefabs[2], container.transform);
+        return Instantiate(gameWorldController.obstacleContainer.collectablePrefabs[2], container.transform);
     }
 
     Obstacle.ObstacleType getObstacleType(bool noJumpOver = false, bool noSlideUnder = false)
@@ -467,7 +465,7 @@ public class WorldGenerator : MonoBehaviour
                 case 1:
                     return Obstacle.ObstacleType.JUMP_OVER_UNSTACKABLE;
                 case 2:
-                    if ((int)levelTier == 0)
+                    if (levelTier == LevelTiers.TIER_1)
                         return getObstacleType(noJumpOver, false);
 
                     if (noSlideUnder)
@@ -517,11 +515,11 @@ public class WorldGenerator : MonoBehaviour
 
     float metersToWorld(float meters)
     {
-        return (meters / containers.distanceMultiplicator);
+        return (meters / gameWorldController.distanceMultiplicator);
     }
     float worldToMeters(float world)
     {
-        return (world * containers.distanceMultiplicator);
+        return (world * gameWorldController.distanceMultiplicator);
     }
 
     bool randomChance(int chance)
