@@ -12,12 +12,7 @@ public class CharacterController : MonoBehaviour
 	private bool firstRun = true;
 
 	[HideInInspector]
-	public Rigidbody2D
-
-
-
-
-		rigidBody;
+	public Rigidbody2D rigidBody;
 
 	[HideInInspector]
 	public SkeletonAnimation skeletonAnimation;
@@ -58,9 +53,9 @@ public class CharacterController : MonoBehaviour
 	float lastSlideTime;
 	float lastSwingTime;
 
-	bool powerUp0;
-	bool powerUp1;
-	bool powerUp2;
+	bool doubleCoinsBonusRunning;
+	bool immortalityBonusRunning;
+	bool hitProtectionRunning;
 
 	private void OnEnable()
 	{
@@ -846,16 +841,16 @@ public class CharacterController : MonoBehaviour
         float widthDelta = 0;
         if (type == 0)
         {
-            if (powerUp0)
+            if (doubleCoinsBonusRunning)
             {
                 yield break;
             }
 
-            powerUp0 = true;
+            doubleCoinsBonusRunning = true;
             MainController.i.gameWorldController.doubleCoinsIndicator.enabled = true;
             MainController.i.gameWorldController.doubleCoinsBarHolder.SetActive(true);
             isDoubleCoins = true;
-            steps = 4 + PlayerController.Data.doubleCoinsUpgradeLevel * 2;
+            steps = GameConfig.powerUpDurationSec + PlayerController.Data.doubleCoinsUpgradeLevel * GameConfig.powerUpUpgradeIncSec;
             steps = (int)(steps / Time.deltaTime);
             displayWidth = 234;
             widthDelta = displayWidth / steps;
@@ -875,23 +870,23 @@ public class CharacterController : MonoBehaviour
             isDoubleCoins = false;
             MainController.i.gameWorldController.doubleCoinsBarHolder.SetActive(false);
             MainController.i.gameWorldController.doubleCoinsIndicator.enabled = false;
-            powerUp0 = false;
+            doubleCoinsBonusRunning = false;
         }
         else if (type == 1)
         {
-            if (powerUp1)
+            if (immortalityBonusRunning)
             {
                 yield break;
             }
 
-            powerUp1 = true;
+            immortalityBonusRunning = true;
             MainController.i.gameWorldController.immortalityIndicator.enabled = true;
 
 
 
             MainController.i.gameWorldController.imortalityBarHolder.SetActive(true);
             isImmortal = true;
-            steps = 4 + PlayerController.Data.immortalityUpgradeLevel * 2;
+            steps = GameConfig.powerUpDurationSec + PlayerController.Data.immortalityUpgradeLevel * GameConfig.powerUpUpgradeIncSec;
             steps = (int)(steps / Time.deltaTime);
             displayWidth = 234;
             widthDelta = displayWidth / steps;
@@ -911,16 +906,16 @@ public class CharacterController : MonoBehaviour
             isImmortal = false;
             MainController.i.gameWorldController.imortalityBarHolder.SetActive(false);
             MainController.i.gameWorldController.immortalityIndicator.enabled = false;
-            powerUp1 = false;
+            immortalityBonusRunning = false;
         }
         else if (type == 2)
         {
-            if (powerUp2)
+            if (hitProtectionRunning)
             {
                 yield break;
             }
 
-            powerUp2 = true;
+            hitProtectionRunning = true;
             MainController.i.gameWorldController.immortalityIndicator.enabled = true;
             MainController.i.gameWorldController.imortalityBarHolder.SetActive(true);
             isImmortal = true;
@@ -930,7 +925,7 @@ public class CharacterController : MonoBehaviour
             widthDelta = displayWidth / steps;
             MainController.i.gameWorldController.imortalityBar.sizeDelta = new Vector2(displayWidth, 53);
 
-            for (int i = 0; i < steps && !powerUp1; i++)
+            for (int i = 0; i < steps && !immortalityBonusRunning; i++)
             {
                 MainController.i.gameWorldController.imortalityBar.sizeDelta -= new Vector2(widthDelta, 0);
                 yield return new WaitForEndOfFrame();
@@ -940,14 +935,14 @@ public class CharacterController : MonoBehaviour
                     yield return new WaitForEndOfFrame();
                 }
             }
-            if (!powerUp1)
+            if (!immortalityBonusRunning)
             {
                 MainController.i.gameWorldController.imortalityBar.sizeDelta = new Vector2(0, 53);
                 isImmortal = false;
                 MainController.i.gameWorldController.imortalityBarHolder.SetActive(false);
                 MainController.i.gameWorldController.immortalityIndicator.enabled = false;
             }
-            powerUp2 = false;
+            hitProtectionRunning = false;
         }
 
         SoundManager.i.playCharacterSound(SoundManager.CharacterSound.POWER_UP_OFF);
