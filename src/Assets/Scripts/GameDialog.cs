@@ -116,7 +116,7 @@ public class GameDialog : MonoBehaviour {
     }
 
 
-    public void HideDialog(System.Action a) {
+    public void HideDialog(System.Action onComplete) {
         if (!dialogVisible) return;
         dialogDim.DOFade(0f, .1f).OnComplete(() => {
             dialogDim.enabled = false;
@@ -141,7 +141,7 @@ public class GameDialog : MonoBehaviour {
                     stamp.transform.localScale = new Vector3(1, 1, 1);
                 }
                 t.localPosition = hiddenPosition;
-                if (a != null) a();
+                if (onComplete != null) onComplete();
                 dialogVisible = false;
             });
     }

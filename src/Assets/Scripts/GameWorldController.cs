@@ -237,7 +237,7 @@ public class GameWorldController : MonoBehaviour {
     public GameDialog resultDialog;
     public RectTransform pauseBtn;
 
-    public void resetGameWorld(System.Action a=null) {
+    public void resetGameWorld(System.Action onComplete=null) {
         MainController.i.ShowDimm(.1f, () => {
 
         pauseBtn.DOScale(0, .15f);
@@ -299,7 +299,7 @@ public class GameWorldController : MonoBehaviour {
         elevatorContainer.reloadComponents();
 
         StartCoroutine(startGameCountDown(false));
-        a?.Invoke();
+        onComplete?.Invoke();
         });
     }
     public void increaseSpeed(float newSpeed, float timeToIncrease = 2) {

@@ -111,10 +111,10 @@ public class AchievementsController : MonoBehaviour {
 
     public void processAchievement(int value, AchievementType type, float timeFromStart = -1) {
         int count = 0;
-        List<Achievement> _achievements = PlayerController.PlayerInstance.getAchievements();
+        List<Achievement> achievements = PlayerController.PlayerInstance.getAchievements();
 
-        for (int i = 0; i < _achievements.Count; i++) {
-            Achievement ach = _achievements[i];
+        for (int i = 0; i < achievements.Count; i++) {
+            Achievement ach = achievements[i];
             if (ach.type == type) {
                 if (ach.level == PlayerController.Data.achievementsLevel || type == AchievementType.UPGRADE_IMMORTALITY) {
                     if (!ach.achieved) {

@@ -82,9 +82,9 @@ public class ObstacleContainer : AbstractContainer {
 	public Movable getCollectableFromPoolByType(Collectable.CollectableType type) {
 		for (int i = 0; i < movablePool.Count; i++) {
 			if (movablePool[i] is Collectable && ((Collectable)movablePool[i]).type == type) {
-				Collectable obstacle = movablePool[i] as Collectable;
-				movablePool.Remove(obstacle);
-				return obstacle;
+				Collectable collectable = movablePool[i] as Collectable;
+				movablePool.Remove(collectable);
+				return collectable;
 			}
 		}
 		return Instantiate(getCollectablePrefabFromType(type), transform, true);
