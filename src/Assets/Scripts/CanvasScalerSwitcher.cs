@@ -12,7 +12,7 @@ public class CanvasScalerSwitcher : MonoBehaviour
     void Awake()
     {
         canvasScaler = GetComponent<CanvasScaler>();
-        if (((float)Screen.width / (float)Screen.height) < DefaultAspectRatio)
+        if (((float)Screen.width / Screen.height) < DefaultAspectRatio)
         {
             canvasScaler.matchWidthOrHeight = 0f;
             return;

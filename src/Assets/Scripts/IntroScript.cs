@@ -33,7 +33,7 @@ public class IntroScript : MonoBehaviour {
 
        percentState.text = (loadingOperation.progress * 100f) + "%";
        
-       size.x = Mathf.Clamp( loadingOperation.progress * 720 + (1 * Time.deltaTime), 0, 720 );
+       size.x = Mathf.Clamp( loadingOperation.progress * 720 + Time.deltaTime, 0, 720 );
        loadingImageState.sizeDelta = size;
 
        if( Input.GetKey( KeyCode.Escape ) ) {

@@ -109,20 +109,14 @@ public abstract class Movable : MonoBehaviour
                 {
                     leftMostStart = spriteRenderers[i].transform.position.x - spriteRenderers[i].sprite.bounds.size.x / 2;
                 }
+                if (spriteRenderers[i].transform.position.x + spriteRenderers[i].sprite.bounds.size.x / 2 > rightMostEnd)
+                    rightMostEnd = spriteRenderers[i].transform.position.x + spriteRenderers[i].sprite.bounds.size.x / 2;
+                if (spriteRenderers[i].transform.position.y - spriteRenderers[i].sprite.bounds.size.y / 2 < bottomMostEnd)
                 {
-                    if (spriteRenderers[i].transform.position.x + spriteRenderers[i].sprite.bounds.size.x / 2 > rightMostEnd)
-                        rightMostEnd = spriteRenderers[i].transform.position.x + spriteRenderers[i].sprite.bounds.size.x / 2;
+                    bottomMostEnd = spriteRenderers[i].transform.position.y - spriteRenderers[i].sprite.bounds.size.y / 2;
                 }
-                {
-                    if (spriteRenderers[i].transform.position.y - spriteRenderers[i].sprite.bounds.size.y / 2 < bottomMostEnd)
-                    {
-                        bottomMostEnd = spriteRenderers[i].transform.position.y - spriteRenderers[i].sprite.bounds.size.y / 2;
-                    }
-                }
-                {
-                    if (spriteRenderers[i].transform.position.y + spriteRenderers[i].sprite.bounds.size.y / 2 > topMostEnd)
-                        topMostEnd = spriteRenderers[i].transform.position.y + spriteRenderers[i].sprite.bounds.size.y / 2;
-                }
+                if (spriteRenderers[i].transform.position.y + spriteRenderers[i].sprite.bounds.size.y / 2 > topMostEnd)
+                    topMostEnd = spriteRenderers[i].transform.position.y + spriteRenderers[i].sprite.bounds.size.y / 2;
             }
         }
         MeshFilter meshFilter = GetComponent<MeshFilter>();
