@@ -62,10 +62,10 @@ public class AchievementsControllerView : MonoBehaviour {
 		for (int i = 1; i < 11; i++) {
 			if (PlayerController.Data.achievementsLevel == i) {
 				if (firstUnclaimedLevel == -1) {
-					achievScrollRect.verticalNormalizedPosition = 1f - (i - 1f) * 461f / 4149f;
+					achievScrollRect.verticalNormalizedPosition = 1f - (i - 1f) * groupHeight / 4149f;
 				}
 				else {
-					achievScrollRect.verticalNormalizedPosition = 1f - firstUnclaimedLevel * 461f / 4149f;
+					achievScrollRect.verticalNormalizedPosition = 1f - firstUnclaimedLevel * groupHeight / 4149f;
 				}
 				Debug.Log("Scroll pos: " + achievScrollRect.verticalNormalizedPosition);
 
