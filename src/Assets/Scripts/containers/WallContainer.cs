@@ -24,9 +24,9 @@ public class WallContainer : AbstractContainer
         for (int i = 1; i < movables.Count; i++)
         {
             first = i - 1;
-            float firstQuaterX = movables[first].t.position.x + movables[first].GetComponent<Movable>().getWorldSize().x / 2f;
+            float firstRightEdgeX = movables[first].t.position.x + movables[first].GetComponent<Movable>().getWorldSize().x / 2f;
             float secondHalfX = movables[i].GetComponent<Movable>().getWorldSize().x / 2f;
-            movables[i].transform.localPosition = new Vector3(firstQuaterX + secondHalfX, 1.18f, 0);
+            movables[i].transform.localPosition = new Vector3(firstRightEdgeX + secondHalfX, 1.18f, 0);
         }
     }
 
