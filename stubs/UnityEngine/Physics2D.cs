@@ -1,7 +1,8 @@
 // Stand-in for Unity's 2D physics (UnityEngine: Rigidbody2D, Collider2D, BoxCollider2D, Collision2D, Physics2D),
 // written for this project and kept plain: bodies fall by gravity and move by their velocity, boxes are
-// axis-aligned, a falling body rests on a solid box it comes down onto, and beginning overlaps send
-// OnTriggerEnter2D / OnCollisionEnter2D. No rotation, friction, bounce or sideways push.
+// axis-aligned, a falling body rests on a solid box it comes down onto and loses its sideways speed there too
+// (in place of friction), and beginning overlaps send OnTriggerEnter2D / OnCollisionEnter2D. No rotation,
+// bounce or sideways push.
 using System.Collections.Generic;
 
 namespace UnityEngine {
@@ -102,7 +103,7 @@ namespace UnityEngine {
                     float allowed = Land(body, move, colliders, owners);
                     if (allowed > move.y) {
                         move.y = allowed;
-                        body.velocity = new Vector2(body.velocity.x, 0);
+                        body.velocity = Vector2.zero;
                     }
                 }
                 body.transform.position += new Vector3(move.x, move.y, 0);

@@ -328,6 +328,17 @@ public class JobTests : Game {
         Assert.True(GameWorldController.IsWorldMoving());
         Assert.False(Runner.isDead);
         Assert.Equal(1, World.continueCount);
+
+        // A trip throws the runner forward; it lands and stops behind the dialog.
+        World.reloadCoinsCollected(100);
+        World.LIVES = 1;
+        ClearRoad();
+        Place(1, -3);
+        Do("wait 3");
+        Assert.Contains("dialog ContinueDialog", Screen());
+        float x = Runner.transform.position.x;
+        Do("wait 2");
+        Assert.Equal(x, Runner.transform.position.x, 1);
     }
 
     [Fact]
@@ -364,6 +375,23 @@ public class JobTests : Game {
         Do("wait 2");
         Assert.Contains("totalCoins: 17", Screen());
         Assert.Contains("maxScore: " + score, Screen());
+
+        // After a fall into a hole the next run starts at home on the ground.
+        StartRun();
+        ClearRoad();
+        ((Ground)World.groundContainer.movables.Find(m => m.t.position.x > 0)).setState(GroundContainer.GroundState.DAMAGED, World.groundContainer);
+        Do("wait 8");
+        Assert.Contains("dialog ResultDialog", Screen());
+        Do("click ResultMenu");
+        Do("wait 2");
+        StartRun();
+        ClearRoad();
+        Do("wait 2");
+        Assert.Equal(-6, Runner.transform.position.x, 0);
+        Assert.Equal(-3, Runner.transform.position.y, 0);
+        float distance = World.TOTAL_DISTANCE;
+        Do("wait 1");
+        Assert.True(World.TOTAL_DISTANCE > distance);
     }
 
     [Fact]

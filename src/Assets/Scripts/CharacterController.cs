@@ -63,8 +63,8 @@ public class CharacterController : MonoBehaviour
 		if (!firstRun)
 		{
 			swordAnimation.gameObject.SetActive(false);
-			characterPosition = transform.localPosition;
 			resetCharacter();
+			characterPosition = transform.localPosition;
 		}
 	}
 
@@ -155,6 +155,7 @@ public class CharacterController : MonoBehaviour
         MainController.i.gameWorldController.immortalityIndicator.enabled = false;
 
         rigidBody.mass = 2f;
+        rigidBody.velocity = Vector2.zero;
         rigidBody.WakeUp();
 
         setCollidersActive(true);
