@@ -207,9 +207,18 @@ public class RuleTests : Game {
     public void GeneratorKeepsTheNewObstacleLastWhenAPowerUpGoesBeforeIt() {
         StartGame();
         StartRun();
+        ObstacleContainer obstacles = World.obstacleContainer;
+        for (int i = 0; i < 8; i++) {
+            Movable leaving = obstacles.getLastMovable();
+            obstacles.movables.RemoveAll(m => m != leaving);
+            leaving.t.localPosition = new Vector3(-30, leaving.t.localPosition.y, 0);
+            obstacles.outOfScreen = leaving;
+            World.worldGenerator.notifyGenerator(obstacles);
+            Assert.False(World.worldGenerator.generateGroundHole);
+            Assert.NotSame(leaving, obstacles.getLastMovable());
+        }
         World.TOTAL_DISTANCE = 30;
         ((Ground)World.groundContainer.movables[0]).setState(GroundContainer.GroundState.DAMAGED, World.groundContainer);
-        ObstacleContainer obstacles = World.obstacleContainer;
         Movable before = obstacles.getLastMovable();
         World.worldGenerator.notifyGenerator(obstacles);
         Assert.Contains(obstacles.movables, m => m is Collectable && m.tag != "Coin" && m.getLeftBoundPosition() > before.getRightBoundPosition());

@@ -262,7 +262,7 @@ public class WorldGenerator : MonoBehaviour
             float distancePastHole = 0;
             bool noJumpOver = false;
 
-            if (!gameWorldController.raisedGroundContainer.isThereRaisedGround() && !gameWorldController.groundContainer.isThereDamagedGround() && randomChance(50))
+            if (!gameWorldController.raisedGroundContainer.isThereRaisedGround() && !gameWorldController.groundContainer.isThereDamagedGround() && lastMovable != obsc.outOfScreen && randomChance(50))
             {
                 generateGroundHole = true;
                 Debug.Log("Sprav dzuru");
